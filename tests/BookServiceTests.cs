@@ -172,5 +172,22 @@ namespace ImageWord.Tests
             Assert.True(File.Exists(kept.ImageFullPath));
             Assert.Equal(new[] { "fox" }, BookService.LoadBook(bookPath).WordList.Select(w => w.Text));
         }
+
+        [Fact]
+        public void MoveDataFromAppDir_MovesTheShippedSampleBookData()
+        {
+            string appDir = Path.GetDirectoryName(typeof(BookService).Assembly.Location);
+            string samplePath = Path.Combine(appDir, "サンプル単語帳.wb");
+            Wordbook loaded = BookService.LoadBook(samplePath);
+            string shipped = Path.Combine(appDir, "Data", loaded.DataDirName);
+            Assert.True(Directory.Exists(shipped));
+
+            BookService.MoveDataFromAppDir();
+
+            Assert.False(Directory.Exists(shipped));
+            Assert.Equal(new[] { "red", "green", "blue" }, loaded.WordList.Select(w => w.Text));
+            Assert.All(loaded.WordList, w => Assert.True(File.Exists(w.ImageFullPath)));
+            Assert.All(loaded.WordList, w => Assert.StartsWith(DataDir, w.ImageFullPath));
+        }
     }
 }
