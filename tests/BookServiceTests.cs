@@ -181,6 +181,10 @@ namespace ImageWord.Tests
             Wordbook loaded = BookService.LoadBook(samplePath);
             string shipped = Path.Combine(appDir, "Data", loaded.DataDirName);
             Assert.True(Directory.Exists(shipped));
+            // A folder of the same name already in DataDir is merged into, its files replaced.
+            string stale = loaded.WordList[0].ImageFullPath;
+            Directory.CreateDirectory(Path.GetDirectoryName(stale));
+            File.WriteAllText(stale, "old");
 
             BookService.MoveDataFromAppDir();
 
@@ -188,6 +192,7 @@ namespace ImageWord.Tests
             Assert.Equal(new[] { "red", "green", "blue" }, loaded.WordList.Select(w => w.Text));
             Assert.All(loaded.WordList, w => Assert.True(File.Exists(w.ImageFullPath)));
             Assert.All(loaded.WordList, w => Assert.StartsWith(DataDir, w.ImageFullPath));
+            Assert.NotEqual("old", File.ReadAllText(stale));
         }
     }
 }
