@@ -223,7 +223,11 @@ namespace ImageWord
                 openFileDialog.Multiselect = false;
                 if (openFileDialog.ShowDialog().Value)
                 {
-                    _wordList.LoadBook(openFileDialog.FileName);
+                    // A file that fails to load leaves the open book, title and settings as they were.
+                    if (!_wordList.LoadBook(openFileDialog.FileName))
+                    {
+                        throw new InvalidDataException();
+                    }
 
                     //ウインドウタイトルを更新する。
                     this.Title = String.Format("イメージで覚える英単語 - {0}", BookService.GetWordBook().BookName);

@@ -76,9 +76,9 @@ namespace ImageWord
 					// When updating, the name is changed in the open book and saved to its
 					// existing file, with no file dialog.
 					Service.BookService.GetWordBook().BookName = _bookName.Text;
-					this.DialogResult = true;
-
 					Service.BookService.SaveBook();
+
+					this.DialogResult = true;
 					this.Close();
 				}
 			}

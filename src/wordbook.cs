@@ -156,11 +156,12 @@ namespace ImageWord
 				{
 					double width = Wordbook.Word.ImageWidth;
 					double height = (width * image.PixelHeight) / image.PixelWidth;
-					// A nearly square wide image can still come out too tall, so the height is
-					// capped; this can change its shape slightly.
+					// A nearly square wide image can still come out too tall, so it is fitted to the
+					// height instead, keeping its shape.
 					if (height > Wordbook.Word.ImageHeight)
 					{
 						height = Wordbook.Word.ImageHeight;
+						width = (height * image.PixelWidth) / image.PixelHeight;
 					}
 
 					_imageSize = new Size(width, height);

@@ -41,13 +41,19 @@ namespace ImageWord
 			Random random = new Random();
 			int selectedIndex = 0;
 			// Picks a random remaining word each time and removes it, so every word appears once;
-			// an empty book leaves the list empty and the first question fails.
+			// an empty book closes the window before it is shown.
 			while (swapList.Count > 0)
 			{
 				selectedIndex = random.Next(0, swapList.Count);
 
 				_shuffledList.Add(swapList[selectedIndex]);
 				swapList.RemoveAt(selectedIndex);
+			}
+
+			if (_shuffledList.Count == 0)
+			{
+				this.Close();
+				return;
 			}
 
 			this.InitializeQuestion(_shuffledList[0]);
@@ -145,6 +151,7 @@ namespace ImageWord
 			BitmapImage image = new BitmapImage();
 			image.BeginInit();
 			image.UriSource = new Uri(_imagePath, UriKind.Absolute);
+			image.CacheOption = BitmapCacheOption.OnLoad;
 			image.EndInit();
 			_mainImage.Source = image;
 

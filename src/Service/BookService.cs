@@ -71,7 +71,7 @@ namespace ImageWord.Service
         public static Wordbook LoadBook(string bookPath)
         {
             Wordbook wordbook = null;
-            using (FileStream fs = new FileStream(bookPath, FileMode.Open))
+            using (FileStream fs = new FileStream(bookPath, FileMode.Open, FileAccess.Read))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(Wordbook));
                 wordbook = serializer.Deserialize(fs) as Wordbook;
