@@ -167,10 +167,10 @@ namespace ImageWord.Service
             }
 
             string ex = Path.GetExtension(soundFilePath);
-            string dataDirPath = GetDataDirPath() + @"\" + word.WordId + ex;
-            File.Copy(soundFilePath, dataDirPath);
+            string newPath = GetDataDirPath() + @"\" + word.WordId + ex;
+            File.Copy(soundFilePath, newPath);
             // Only the file name relative to the book directory is stored, like ImagePath.
-            word.SoundPath = word.WordId + ex; ;
+            word.SoundPath = word.WordId + ex;
 
             SaveBook();
         }
@@ -256,13 +256,13 @@ namespace ImageWord.Service
             string from = dirPath + @"\Data";
             string to = AppSettings.GetInstance().DataDir;
 
-            foreach (string s2 in Directory.GetDirectories(from))
+            foreach (string dir in Directory.GetDirectories(from))
             {
                 bool alreadyExist = false;
                 // Compares only folder names; an existing folder is merged into, not replaced.
-                foreach (string s3 in Directory.GetDirectories(to))
+                foreach (string existingDir in Directory.GetDirectories(to))
                 {
-                    if (Path.GetFileName(s2).Equals(Path.GetFileName(s3)))
+                    if (Path.GetFileName(dir).Equals(Path.GetFileName(existingDir)))
                     {
                         alreadyExist = true;
                         break;
@@ -272,21 +272,21 @@ namespace ImageWord.Service
                 if (!alreadyExist)
                 {
                     //移動先ディレクトリ内部にない場合
-                    Directory.CreateDirectory(to + @"\" + Path.GetFileName(s2));
+                    Directory.CreateDirectory(to + @"\" + Path.GetFileName(dir));
                 }
 
                 //ディレクトリの中のファイルを移動し、移動したファイルと同じ名前をもつファイルは
                 //置き換えるようにする。
-                string s3_new = to + @"\" + Path.GetFileName(s2);
-                foreach (string file in Directory.GetFiles(s2))
+                string toDir = to + @"\" + Path.GetFileName(dir);
+                foreach (string file in Directory.GetFiles(dir))
                 {
-                    string newFile = s3_new + @"\" + Path.GetFileName(file);
+                    string newFile = toDir + @"\" + Path.GetFileName(file);
 
                     //ファイルをコピー。
                     File.Copy(file, newFile, true);
                 }
                 // The source folder is deleted only after every file is copied with overwrite.
-                Directory.Delete(s2, true);
+                Directory.Delete(dir, true);
             }
         }
     }
