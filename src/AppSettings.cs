@@ -63,9 +63,7 @@ namespace ImageWord
 
                         Assembly asm = Assembly.GetEntryAssembly();
 
-                        string path = asm.Location;
-
-                        FileInfo fi = new FileInfo(path);
+                        FileInfo fi = new FileInfo(asm.Location);
 
                         string dirPath = fi.Directory.FullName;
                         
@@ -103,14 +101,14 @@ namespace ImageWord
         /// </summary>
         public static void Save()
         {
-            string dataDirPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)
+            string settingDirPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)
                 + @"\ImageWord";
 
-            if (!Directory.Exists(dataDirPath))
+            if (!Directory.Exists(settingDirPath))
             {
-                Directory.CreateDirectory(dataDirPath);
+                Directory.CreateDirectory(settingDirPath);
             }
-            string settingFilePath = dataDirPath
+            string settingFilePath = settingDirPath
                 + @"\AppSettings.xml";
 
             XmlSerializer serializer = new XmlSerializer(typeof(AppSettings));
