@@ -105,13 +105,11 @@ namespace ImageWord
 			}
 
 			//回答を入力していたら
-			Wordbook originalList = Service.BookService.GetWordBook();
-			int questionIndex = _shuffledList.IndexOf(_word);
 			// Answers are kept by shuffled index, so going back to a question shows what was typed
 			// for it.
-			if (_answerMap.ContainsKey(questionIndex))
+			if (_answerMap.ContainsKey(index))
 			{
-				_wordText.Text = _answerMap[questionIndex];
+				_wordText.Text = _answerMap[index];
 			}
 			else
 			{
@@ -227,7 +225,6 @@ namespace ImageWord
 		{
 			try
 			{
-				Wordbook book = Service.BookService.GetWordBook();
 				int index = _shuffledList.IndexOf(_word);
 				// The answer is saved before moving, since InitializeQuestion overwrites the text
 				// box.
@@ -244,7 +241,6 @@ namespace ImageWord
 		{
 			try
 			{
-				Wordbook book = Service.BookService.GetWordBook();
 				int index = _shuffledList.IndexOf(_word);
 				this.SaveAnswer();
 				this.InitializeQuestion(_shuffledList[index - 1]);
@@ -308,7 +304,6 @@ namespace ImageWord
 
 		private void SaveAnswer()
 		{
-			Wordbook originalList = Service.BookService.GetWordBook();
 			int questionIndex = _shuffledList.IndexOf(_word);
 			_answerMap[questionIndex] = _wordText.Text;
 		}
