@@ -30,7 +30,7 @@ namespace ImageWord.Controls
             // The path is recorded before loading, so it changes even when the load fails.
             _bookPath = bookPath;
 
-            //別スレッドから実行されるので、Disptacher経由で行う。
+            //別スレッドから実行されるので、Dispatcher経由で行う。
 
             try
             {
